@@ -114,6 +114,7 @@ public static class Host
         finally { _hold--; }
         foreach (var go in _scene.ToArray())
             if (go.transform.parent == null) Wake(go);
+        Debug.Log("Scene loaded: " + name);
     }
 
     internal static GameObject[] SceneObjects() { return _scene.ToArray(); }

@@ -132,6 +132,8 @@ public class HideInInspector : Attribute { }
 public class SpaceAttribute : Attribute { public SpaceAttribute(float height) { } }
 public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
+// Inherited and repeatable, so a script also gets what its base class requires.
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public class RequireComponent : Attribute
 {
     public Type[] Types;
