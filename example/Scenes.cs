@@ -35,19 +35,21 @@ public static class Scenes
         if (_doll != null) return;
         Host.AddAsset("Music/Menu", AudioClip.Create("Menu", 60));
         _doll = Host.Prefab("Prefabs/Doll", BuildDoll).GetComponent<Doll>();
-        AddVehicle("Cart", 0, 20);
+        // Catalogues are registered out of price order: App sorts them.
         AddVehicle("Rocket", 80, 35);
+        AddVehicle("Cart", 0, 20);
         Host.AddAsset("Poses/NoVehicle/Stand", SavePose(0, 0, false, false));
         Host.AddAsset("Poses/NoVehicle/StandBack", SavePose(-2, 0, false, false));
         Host.AddAsset("Poses/NoVehicle/ArmsUp", SavePose(0, 0, false, true));
-        AddLevel("Park", 0, 24);
         AddLevel("Canyon", 50, 12);
-        AddProp("Crate", 0, 1);
+        AddLevel("Park", 0, 24);
         AddProp("Boulder", 30, 1.5f);
+        AddProp("Crate", 0, 1);
 
         Host.Scenes["First"] = () => Fill(new GameObject("First").AddComponent<FirstScene>());
         Host.Scenes["Menu"] = BuildMenu;
         Host.Scenes["Game"] = BuildGame;
+        Host.Scenes["Replay"] = BuildReplay;
     }
 
     private static void BuildMenu()
@@ -64,13 +66,8 @@ public static class Scenes
 
     private static void BuildGame()
     {
-        var camera = new GameObject("Camera").AddComponent<CameraFollow>();
-        camera.transform.position = new Vector3(0, 1.5f, -10);
-        var doll = Object.Instantiate(_doll);
-        doll.name = "Doll";
-        Set(camera, "_target", doll.transform.Find("spine1"));
-        Set(camera, "_isFollowTarget", true);
-        Fill(camera);
+        CameraFollow camera;
+        var doll = AddDoll(out camera);
 
         var game = new GameObject("Game").AddComponent<Game>();
         Set(game, "_doll", doll);
@@ -86,6 +83,27 @@ public static class Scenes
         AddMessageBox();
         new GameObject("blood").AddComponent<ParticlesManager>();
         new GameObject("FireWorks").AddComponent<ParticlesManager>();
+    }
+
+    // The recorded run's doll and level under "Game", as in the Game scene, and the blood it shows.
+    private static void BuildReplay()
+    {
+        CameraFollow camera;
+        Set(new GameObject("Game").AddComponent<ReplayScene>(), "_doll", AddDoll(out camera));
+        new GameObject("blood").AddComponent<ParticlesManager>();
+    }
+
+    // The doll, named "Doll" as the recorded paths have it, and a camera following it.
+    private static Doll AddDoll(out CameraFollow camera)
+    {
+        camera = new GameObject("Camera").AddComponent<CameraFollow>();
+        camera.transform.position = new Vector3(0, 1.5f, -10);
+        var doll = Object.Instantiate(_doll);
+        doll.name = "Doll";
+        Set(camera, "_target", doll.transform.Find("spine1"));
+        Set(camera, "_isFollowTarget", true);
+        Fill(camera);
+        return doll;
     }
 
     // The dialog's text and buttons sit on its panel, which it shows and hides.
