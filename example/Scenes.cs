@@ -163,7 +163,8 @@ public static class Scenes
         return pose;
     }
 
-    // A seat with a bar for the hands on two wheels, all joined to the seat; the pose sits on it.
+    // A seat with a bar for the hands on two wheels, all joined to the seat; the poses sit on it,
+    // holding the bar or with the arms up.
     private static void AddVehicle(string name, int price, float maxSpeed)
     {
         Host.Prefab("Vehicles/" + name, go =>
@@ -177,14 +178,15 @@ public static class Scenes
             Set(vehicle, "_price", price);
             Set(vehicle, "_maxSpeed", maxSpeed);
             Set(vehicle, "_addDollHoldersBreakForce", 100);
-            Set(vehicle, "_poses", new[] { SavePose(-.3f, .71f, true, false) });
+            Set(vehicle, "_poses", new[] { SavePose(-.3f, .71f, true, false), SavePose(-.3f, .71f, true, true) });
         });
     }
 
     private static Rigidbody AddVehiclePart(GameObject vehicle, string name, float x, float y, float width, float height, Rigidbody joinTo)
     {
         var body = AddBox(vehicle.transform, name, x, y, width, height).gameObject.AddComponent<Rigidbody>();
-        body.gameObject.AddComponent<VehiclePart>();
+        // The wheels roll on the ground from the start, so only a harder hit breaks them.
+        Set(body.gameObject.AddComponent<VehiclePart>(), "_breakVelocity", name.StartsWith("Wheel") ? 40f : 15f);
         body.mass = joinTo == null ? 20 : 4;
         body.isKinematic = true;
         if (joinTo != null) body.gameObject.AddComponent<FixedJoint>().connectedBody = joinTo;

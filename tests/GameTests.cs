@@ -48,9 +48,13 @@ public class GameTests
         Commands.Click("Next");
         Assert.Equal(-2, doll.position.x);
         Choose("Vehicle", "Cart");
+        Assert.Equal(1.53f, doll.Find("armLU").position.y, 3);
         Commands.Click("Next");
-        Assert.Equal(-.3f, doll.position.x);
+        Assert.Equal(2.96f, doll.Find("armLU").position.y, 3);
+        Commands.Click("Next");
+        Assert.Equal(1.53f, doll.Find("armLU").position.y, 3);
         Commands.Click("Prev");
+        Assert.Equal(2.96f, doll.Find("armLU").position.y, 3);
         Assert.Equal(-.3f, doll.position.x);
     }
 
