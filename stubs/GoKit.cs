@@ -10,7 +10,7 @@ public enum GoEaseType { Linear, QuadIn, CubicOut, ExpoIn, ExpoOut, BackIn, Back
 public enum GoLoopType { RestartFromBeginning, PingPong }
 public enum GoUpdateType { Update, TimeScaleIndependentUpdate }
 public enum GoDuplicatePropertyRuleType { None, RemoveRunningProperty }
-public enum GoLogLevel { None, Info, Warn }
+public enum GoLogLevel { Info, Warn }
 
 public static class Go
 {

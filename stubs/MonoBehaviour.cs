@@ -30,18 +30,16 @@ public class MonoBehaviour : Behaviour
     }
 }
 
-public class YieldInstruction { }
-
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds
 {
     internal float Seconds;
     public WaitForSeconds(float seconds) { Seconds = seconds; }
 }
 
-public sealed class WaitForEndOfFrame : YieldInstruction { }
+public sealed class WaitForEndOfFrame { }
 
 // Nested routines are not followed: the scripts do not yield them.
-public sealed class Coroutine : YieldInstruction
+public sealed class Coroutine
 {
     internal readonly MonoBehaviour Owner;
     readonly IEnumerator _routine;

@@ -70,7 +70,7 @@ public sealed class GameObject : Object
     internal bool _asset, _dontDestroy;
     bool _active = true;
 
-    public GameObject(string name, params Type[] components)
+    public GameObject(string name)
     {
         this.name = name;
         _asset = Host.AssetMode;
@@ -78,7 +78,6 @@ public sealed class GameObject : Object
         t._gameObject = this;
         _components.Add(t);
         Host.Register(this);
-        foreach (var type in components) AddComponent(type);
     }
 
     public Transform transform { get { return (Transform)_components[0]; } }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
+    public enum ForceMode { Force, Impulse, Acceleration }
 
     public struct Bounds
     {
@@ -93,7 +93,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity;
         public ContactPoint[] contacts;
         public Collider collider;
-        public Rigidbody rigidbody;
         public GameObject gameObject;
     }
 
@@ -322,12 +321,7 @@ namespace UnityEngine
 
         private static KeyValuePair<Collider, Collision> Hit(Collider self, Collider other, Vector3 rel, ContactPoint[] contacts)
         {
-            var c = new Collision { relativeVelocity = rel, contacts = contacts, collider = other };
-            if (other != null)
-            {
-                c.gameObject = other.gameObject;
-                c.rigidbody = other.attachedRigidbody;
-            }
+            var c = new Collision { relativeVelocity = rel, contacts = contacts, collider = other, gameObject = other.gameObject };
             return new KeyValuePair<Collider, Collision>(self, c);
         }
 

@@ -18,7 +18,8 @@ public class GameTests
     // A fresh Game: no selections, Rocket and Boulder not bought, the given coins and goal.
     static void Load(int coins = 0, int goal = 0)
     {
-        if (Game.Instanse != null) Game.Instanse.Clear();
+        // Clear resets the static selections, also after the Game scene has gone.
+        if ((object)Game.Instanse != null) Game.Instanse.Clear();
         App.CurrentLevelName = "Park";
         App.UserData.SetAndSaveItemBuyStatus("Rocket", false);
         App.UserData.SetAndSaveItemBuyStatus("Boulder", false);
