@@ -164,13 +164,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        private static Vector3 Turn(Vector3 v, float degrees)
-        {
-            var cos = Mathf.Cos(degrees * Mathf.Deg2Rad);
-            var sin = Mathf.Sin(degrees * Mathf.Deg2Rad);
-            return new Vector3(v.x * cos - v.y * sin, v.x * sin + v.y * cos, v.z);
-        }
-
         internal static void Step(float dt)
         {
             // Parents are placed first, so a body nested under another ends where it should.
@@ -204,7 +197,7 @@ namespace UnityEngine
                 b.angularVelocity.z = Mathf.Clamp(b.angularVelocity.z + spin, -MaxSpin, MaxSpin);
                 // The body turns about its center of mass.
                 var dz = b.angularVelocity.z * dt * Mathf.Rad2Deg;
-                b.transform.position = mass[i] + b.velocity * dt + Turn(arm[i], dz);
+                b.transform.position = mass[i] + b.velocity * dt + Transform.Turn(arm[i], dz);
                 var e = b.transform.eulerAngles;
                 e.z = turn[i] + dz;
                 b.transform.eulerAngles = e;

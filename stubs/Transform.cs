@@ -82,7 +82,8 @@ public class Transform : Component
         return new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
     }
 
-    static Vector3 Turn(Vector3 v, float degrees)
+    // Turns v by degrees about z.
+    internal static Vector3 Turn(Vector3 v, float degrees)
     {
         var a = degrees * Mathf.Deg2Rad;
         var c = (float)Math.Cos(a);
