@@ -82,6 +82,8 @@ public static class App
 	public static void AddReplayData(string name, DismountData data, bool withSort = false) {
 		// Dictionary.Add throws if the name is already present.
 		ReplaysData.Add (name, data);
+		if (withSort)
+			SortReplaysData();
 	}
 
 	/// <summary>
@@ -447,10 +449,13 @@ public static class App
 			// the loop would spin without adding goals.
 			if (available.Count == 0)
 				available.AddRange(variants);
-			// A random comparison shuffles the round; the order repeats between launches only
-			// because of the fixed seed.
+			// Sorting by a random key per variant shuffles the round; the order repeats between
+			// launches only because of the fixed seed.
+			var keys = new Dictionary<GoalVariant, float>();
+			foreach (var variant in available)
+				keys[variant] = UnityEngine.Random.Range(0f, 1f);
 			available.Sort((GoalVariant v1, GoalVariant v2) => {
-				return UnityEngine.Random.Range(-1, 2);
+				return keys[v1].CompareTo(keys[v2]);
 			});
 			foreach (var variant in available) {
 				played++;

@@ -266,7 +266,7 @@ public class Doll : MonoBehaviour
             Rigidbody rb = null;
             foreach (var col in Physics.OverlapSphere(holder.transform.position, 0.15f))
             {
-                if (col.GetComponent<DollPart>() != null) continue;
+                if (col.GetComponent<DollPart>() != null || col.attachedRigidbody == null) continue;
                 rb = col.attachedRigidbody;
                 break;
             }

@@ -257,7 +257,8 @@ public class DollPart : GroundDedector
         Go.killAllTweensWithTarget(_spriteRenderer);
         Go.killAllTweensWithTarget(_bone);
         _spriteRenderer.color = _color;
-        _bone.gameObject.SetActive(false);
+        if (_bone != null)
+            _bone.gameObject.SetActive(false);
     }
 
     public void SetSpring(float springForce, float damper = 0)
@@ -301,6 +302,7 @@ public class DollPart : GroundDedector
             return;
         }
 
+        StopAllCoroutines();
         StartCoroutine(SpringsCoroutine(springs, springsDurations));
     }
 

@@ -321,10 +321,12 @@ public class Game : MonoBehaviour
     private void Update()
     {
         // After 30 seconds of simulation the end countdown is forced even if the doll keeps
-        // moving; _timeIsOver keeps it from starting twice.
+        // moving; _timeIsOver keeps it from starting twice, and a countdown that move-end started
+        // but has not shown yet is stopped first.
         if (!_timeIsOver && _doll.IsSimulating && !_endCountText.gameObject.activeSelf && Time.time - _startTime > 30)
         {
             _timeIsOver = true;
+            StopAllCoroutines();
             StartCoroutine(EndCountDown());
         }
     }

@@ -10,9 +10,9 @@ public class GoalPanel : MonoBehaviour
 
     private void OnDestroy()
     {
-        // _chain is set only in ShowAndHide; this assumes ShowAndHide ran before the panel is
-        // destroyed.
-        _chain.destroy();
+        // _chain is set only in ShowAndHide.
+        if (_chain != null)
+            _chain.destroy();
         Go.killAllTweensWithTarget(transform);
     }
 
@@ -29,6 +29,7 @@ public class GoalPanel : MonoBehaviour
         {
             _text.text = goal.Description + (!goal.InOneDismount ? "\n" + goal.GetAmountDescription() : string.Empty);
             _rewardText.text = goal.Reward.ToString();
+            _rewardText.gameObject.SetActive(true);
         }
         // From-tween: slides in from 200 units above its current position back to where it is now.
         var appear = new GoTween(transform, .5f, new GoTweenConfig()

@@ -84,8 +84,8 @@ public class MenuScreensManager : MonoBehaviour {
 		Go.killAllTweensWithTarget (_backButton.transform);
 
 		// Acts only when the background state changes; the active flag of the white sprite stands
-		// for that state.
-		if (screen.IsShowBackground && !_whiteBack.gameObject.activeSelf) {
+		// for that state, and an alpha short of full for a fade-in that is still due.
+		if (screen.IsShowBackground && (!_whiteBack.gameObject.activeSelf || _whiteBack.color.a < _backAlpha)) {
 			_whiteBack.gameObject.SetActive(true);
 			// Time-scale independent, so the fade runs even while Time.timeScale is zero.
 			Go.to (_whiteBack,

@@ -160,8 +160,12 @@ public class GameTests
         Assert.True(Host.HasQuit);
 
         Load();
+        // A static collider met first near a holder is passed over for the vehicle's body.
+        var post = new GameObject("Post").AddComponent<BoxCollider>();
         Choose("Vehicle", "Cart");
+        post.transform.position = Doll.transform.Find("armLL/HolderL").position;
         Commands.Hold("Start", .4f);
+        post.gameObject.SetActive(false);
         var cart = Game.Instanse.Vehicle;
         var joint = Doll.transform.Find("armLL").GetComponent<FixedJoint>();
         Assert.Same(cart.transform.Find("Bar").GetComponent<Rigidbody>(), joint.connectedBody);
@@ -180,6 +184,31 @@ public class GameTests
             Host.Frame();
         }
         Assert.Equal("3", Text("EndCountText"));
+
+        // Stopped just before the limit: one countdown, so the font shrinks once.
+        Load();
+        Commands.Hold("Start", .4f);
+        var launched = Time.time;
+        spine = Doll.transform.Find("spine1").GetComponent<Rigidbody>();
+        for (var i = 0; i < 2400; i++)
+        {
+            spine.velocity = new Vector3(0, Time.time - launched < 29.6f ? 2 : 0);
+            Host.Frame();
+        }
+        Assert.Equal(6, World.Find<Text>("EndCountText").fontSize);
+    }
+
+    [Fact]
+    public void ANewSpringSequenceReplacesTheLastAndAPartMayLackABone()
+    {
+        Load();
+        var arm = Doll.transform.Find("armLU").GetComponent<DollPart>();
+        arm.SetSpring(new[] { new JointSpring { spring = 1 }, new JointSpring { spring = 2 } }, new[] { .3f, .3f });
+        arm.SetSpring(new[] { new JointSpring { spring = 3 } }, new[] { 1f });
+        Host.Run(.4f);
+        Assert.Equal(3, arm.GetComponent<HingeJoint>().spring.spring);
+        var boneless = new GameObject("Boneless").AddComponent<DollPart>();
+        boneless.ClearColorAndBoneVisibility();
     }
 
     [Fact]
@@ -280,5 +309,8 @@ public class GameTests
         Load(0, App.Goals.Count);
         Assert.Equal("All goals completed!", Text("GoalPanel/Text"));
         Assert.Null(GameObject.Find("GoalPanel/RewardText"));
+        World.Find<GoalPanel>("GoalPanel").ShowAndHide(0, 2, App.Goals[0]);
+        Host.Run(.1f);
+        Assert.Equal(App.Goals[0].Reward.ToString(), Text("GoalPanel/RewardText"));
     }
 }

@@ -45,10 +45,20 @@ public class MenuTests
         Assert.False(Child("MainScreen").activeSelf);
         Assert.True(Child("LevelsScreen").activeSelf && Child("Back").activeSelf);
         Assert.Equal(0.8f, Child("WhiteBack").GetComponent<SpriteRenderer>().color.a, 3);
+        var back = Child("Back").transform.position;
         Commands.Click("Back");
         Host.Run(1);
         Assert.True(Child("MainScreen").activeSelf);
         Assert.False(Child("WhiteBack").activeSelf || Child("Back").activeSelf || Child("LevelsScreen").activeSelf);
+        // Play again while the background still fades out.
+        Commands.Click("Play");
+        Host.Run(1);
+        Commands.Click("Back");
+        Host.Run(.2f);
+        Commands.Click("Play");
+        Host.Run(1);
+        Assert.Equal(0.8f, Child("WhiteBack").GetComponent<SpriteRenderer>().color.a, 3);
+        Assert.Equal(back, Child("Back").transform.position);
     }
 
     [Fact]
