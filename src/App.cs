@@ -205,7 +205,7 @@ public static class App
 	/// <param name="trnsfrm">Trnsfrm.</param>
 	public static void TweenFromBottom(Transform trnsfrm, bool withDelay = true) {
 		trnsfrm.gameObject.SetActive (false);
-		Go.@from (trnsfrm, UnityEngine.Random.Range (0.35f, 0.7f), new GoTweenConfig ()
+		Go.from (trnsfrm, UnityEngine.Random.Range (0.35f, 0.7f), new GoTweenConfig ()
 			.position (trnsfrm.position + new Vector3(0, -300f, 0))
 			.setDelay (withDelay ? Loading.FadeTime : 0f)
 			.setEaseType (GoEaseType.BackOut)
@@ -237,7 +237,7 @@ public static class App
 	/// <param name="trnsfrm">Trnsfrm.</param>
 	public static void TweenFromRight(Transform trnsfrm, bool withDelay = true) {
 		trnsfrm.gameObject.SetActive (false);
-		Go.@from (trnsfrm, UnityEngine.Random.Range (0.35f, 0.7f), new GoTweenConfig ()
+		Go.from (trnsfrm, UnityEngine.Random.Range (0.35f, 0.7f), new GoTweenConfig ()
 			.position (trnsfrm.position + new Vector3(350f, 0f, 0))
 			.setDelay (withDelay ? Loading.FadeTime : 0f)
 			.setEaseType (GoEaseType.BackOut)
@@ -269,7 +269,7 @@ public static class App
 	/// <param name="trnsfrm">Trnsfrm.</param>
 	public static void TweenFromLeft (Transform trnsfrm, bool withDelay = true) {
 		trnsfrm.gameObject.SetActive (false);
-		Go.@from (trnsfrm, UnityEngine.Random.Range (0.35f, 0.7f), new GoTweenConfig ()
+		Go.from (trnsfrm, UnityEngine.Random.Range (0.35f, 0.7f), new GoTweenConfig ()
 			.position (trnsfrm.position + new Vector3(-350f, 0f, 0))
 			.setDelay (withDelay ? Loading.FadeTime : 0f)
 			.setEaseType (GoEaseType.BackOut)

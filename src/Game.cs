@@ -575,7 +575,7 @@ public class Game : MonoBehaviour
         // Spawn ids go into the replay data only when the level has spawners, so a replay can
         // recreate them.
         if (Level.Spawners.Length > 0)
-            dismountData.SpawnedIds = global::Level.SpawnIds;
+            dismountData.SpawnedIds = Level.SpawnIds;
         App.ReplayData = dismountData;
 
         yield return new WaitForSeconds(Random.Range(.5f, 1));
