@@ -32,9 +32,9 @@ public class CameraFollow : MonoBehaviour
 	{
 		// The vignette width is corrected against a 16:9 ratio (1.7777778), so on a 4:3 screen its
 		// x scale is multiplied by 0.75.
-		const float enOrtho = 1.7777778F;
+		const float baseAspect = 1.7777778F;
 		_vignetteScale = _vignette.transform.localScale;
-		_vignetteScale.x *= Camera.aspect/enOrtho;
+		_vignetteScale.x *= Camera.aspect/baseAspect;
 		_vignette.transform.localScale = _vignetteScale;
 	}
 

@@ -549,9 +549,9 @@ public class Game : MonoBehaviour
         Go.to(_powerBar.transform, 0.5f, new GoTweenConfig().position(_powerBar.transform.position + new Vector3(500, 0, 0), false).setEaseType(GoEaseType.BackOut)
             .onComplete(tween => _powerBar.gameObject.SetActive(false)));
 
-        bool gc = Goal != null && Goal.CheckForComplete();
+        bool goalCompleted = Goal != null && Goal.CheckForComplete();
         Goal newGoal = null;
-        if (gc)
+        if (goalCompleted)
         {
             App.UserData.GoalIndex.SetAndSave(App.UserData.GoalIndex.Value + 1);
             newGoal = App.UserData.GoalIndex.Value < App.Goals.Count ? App.Goals[App.UserData.GoalIndex.Value] : null;
@@ -559,14 +559,14 @@ public class Game : MonoBehaviour
                 Analytics.GA.LogEvent("Other", "GoalCompleted", App.UserData.GoalIndex.Value.ToString(), 0);
         }
 
-        _endScreen.Show(_doll, Vehicle, _scorePanel.Scores, Goal, gc, newGoal);
+        _endScreen.Show(_doll, Vehicle, _scorePanel.Scores, Goal, goalCompleted, newGoal);
         App.TweenToLeft(_pauseButton.transform);
         if (_ejectButton.gameObject.activeSelf)
             App.TweenToLeft(_ejectButton.transform);
 
         // Goal progress resets when the goal was met, when all goals are done, or when the goal
         // must be reached in one run; otherwise it accumulates across runs.
-        if (gc || Goal == null || Goal.InOneDismount)
+        if (goalCompleted || Goal == null || Goal.InOneDismount)
             App.UserData.GoalValue.Set(0);
         App.UserData.GoalValue.Save();
 
