@@ -67,9 +67,7 @@ public class DollPose : ScriptableObject
         // Entries are matched by name, so a name with no matching transform is skipped.
         for (var i = 0; i < _names.Count; i++)
         {
-            var name = _names[i];
-
-            var child = GetChild(doll.transform, name);
+            var child = GetChild(doll.transform, _names[i]);
 
             if (child == null)
                 continue;
